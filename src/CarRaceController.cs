@@ -90,8 +90,8 @@ public class CarRaceController : MonoBehaviour
         m_controller = GetComponent<CarControl>();
 
         m_waypoints = FindObjectsOfType<Waypoint>();
-        // With one waypoint or none, m_nextWaypoint stays unset.
-        if(m_waypoints.Length > 1)
+        // With no waypoint, m_nextWaypoint stays unset.
+        if(m_waypoints.Length > 0)
         {
             m_nextWaypoint = m_waypoints[0] as Waypoint;
         }
@@ -129,6 +129,11 @@ public class CarRaceController : MonoBehaviour
             m_Health -= (int)Mathf.Floor(impactSpeed);
             m_ImpactTimer = 1f;
         }
+    }
+
+    void OnCollisionEnter(Collision collision)
+    {
+        Impact(collision.relativeVelocity.magnitude);
     }
 
     void FixedUpdate()

@@ -236,12 +236,11 @@ namespace Helper
         private class ConsoleMessageComparer : EqualityComparer<ConsoleMessage>
         {
             /// <summary>
-            /// Two entries match when their type and stack trace match; the message text is not
-            /// compared here.
+            /// Two entries match when their type, message text and stack trace match.
             /// </summary>
             public override bool Equals(ConsoleMessage message1, ConsoleMessage message2)
             {
-                if (message1.Type != message2.Type)
+                if (message1.Type != message2.Type || message1.Message != message2.Message)
                 {
                     return false;
                 }
