@@ -149,7 +149,7 @@ public static class Scenes
     public static Vector3 OnLoop(float angle, float radius) => Quaternion.Euler(0, angle, 0) * new Vector3(0, 0, radius);
 
     /// <summary>A car on the start line, 25 degrees before the first waypoint, facing along the loop.</summary>
-    static CarRaceController Car(string name, bool user, float radius)
+    public static CarRaceController Car(string name, bool user, float radius)
     {
         GameObject car = new GameObject(name, typeof(Rigidbody), typeof(SphereCollider));
         car.transform.position = OnLoop(-25f, radius);
