@@ -134,6 +134,7 @@ public static class Scenes
         GameObject zone = new GameObject("BrakeZone", typeof(SphereCollider));
         zone.transform.position = OnLoop(5 * 360f / Waypoints - 20f, Radius);
         zone.GetComponent<SphereCollider>().radius = 5f;
+        zone.GetComponent<SphereCollider>().isTrigger = true;
         zone.SetActive(false);
         TriggerZone trigger = zone.AddComponent<TriggerZone>();
         Serialize(trigger, "_collider", zone.GetComponent<SphereCollider>());
