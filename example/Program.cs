@@ -29,7 +29,7 @@ public static class Program
         InGameGUI gui = (InGameGUI)UnityEngine.Object.FindObjectOfType(typeof(InGameGUI));
         Play(10f, () => gui.m_acceleratorButton.activeSelf);
         gui.SendMessage("acceleratorPressed");
-        Driver driver = new Driver(gui.GetComponentInChildren<CarRaceController>() ?? PlayerCar());
+        Driver driver = new Driver(UnityEngine.Object.FindObjectsOfType<CarRaceController>().First(car => car.UserControlled));
         Play(200f, () => gui.m_gameWonSprite.activeSelf || gui.m_gameLostSprite.activeSelf, driver.Steer);
         bool won = gui.m_gameWonSprite.activeSelf;
         Say(won ? "Race won" : "Race lost");
@@ -49,8 +49,6 @@ public static class Program
         Host.Press(KeyCode.Escape);
         Play(1f, () => Host.HasQuit);
     }
-
-    static CarRaceController PlayerCar() => UnityEngine.Object.FindObjectsOfType<CarRaceController>().First(car => car.UserControlled);
 
     static LevelSelection ShowLevels()
     {

@@ -45,6 +45,13 @@ public class GameTests
 
     static Waypoint Waypoint(int index) => Object.FindObjectsOfType<Waypoint>()[index];
 
+    // The player holds the accelerator and steers until the race is over.
+    static void DriveToTheEnd(InGameGUI gui)
+    {
+        gui.SendMessage("acceleratorPressed");
+        RunUntil(() => gui.m_gameWonSprite.activeSelf || gui.m_gameLostSprite.activeSelf, new Driver(Player).Steer);
+    }
+
     // Holds the AI cars still and drives the player's car over the line.
     static void Win(InGameGUI gui)
     {
@@ -53,8 +60,7 @@ public class GameTests
             car.GetComponent<CarControl>().m_maxSpeed = 0f;
         }
         StartRace(gui);
-        gui.SendMessage("acceleratorPressed");
-        RunUntil(() => gui.m_gameWonSprite.activeSelf || gui.m_gameLostSprite.activeSelf, new Driver(Player).Steer);
+        DriveToTheEnd(gui);
     }
 
     static Transform[] Thumbnails()
@@ -176,8 +182,7 @@ public class GameTests
             }
             StartRace(gui);
             Host.Run(headStart);
-            gui.SendMessage("acceleratorPressed");
-            RunUntil(() => gui.m_gameWonSprite.activeSelf || gui.m_gameLostSprite.activeSelf, new Driver(Player).Steer);
+            DriveToTheEnd(gui);
             Assert.Equal(won, gui.m_gameWonSprite.activeSelf);
         }
     }

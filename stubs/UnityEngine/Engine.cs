@@ -137,12 +137,8 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public readonly int width, height;
-
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
