@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// One entry of the level selection: the scene it loads and whether it can be played yet.
 /// </summary>
