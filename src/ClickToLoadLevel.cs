@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Any click or touch loads levelName. With a fade texture it first adds a FadeOut, which calls
-/// onFadedOut here once the screen is covered.
+/// onFadedOut here once the screen is covered; further clicks during the fade add no other.
 /// </summary>
 public class ClickToLoadLevel : MonoBehaviour
 {
@@ -11,7 +11,7 @@ public class ClickToLoadLevel : MonoBehaviour
 
     private void Update()
     {
-        if (Input.GetMouseButtonDown(0) || Input.touchCount > 0)
+        if ((Input.GetMouseButtonDown(0) || Input.touchCount > 0) && GetComponent<FadeOut>() == null)
         {
             if (fadeTexture)
             {                

@@ -98,7 +98,7 @@ public class InGameGUI : MonoBehaviour
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			if (m_gameState == GameState.Over)
-				Application.LoadLevel(m_homeLevel);
+				OnHomeClicked();
 			else
 				Pause();
 			// Escape either leaves the finished race or toggles pause, and never falls through to

@@ -73,13 +73,13 @@ public class LevelSelection : MonoBehaviour
 		TapGesture tapGesture = thumbnail.GetComponent<TapGesture>();
 		if (tapGesture != null)
 		{
-			GameObject.Destroy(tapGesture);
+			GameObject.DestroyImmediate(tapGesture);
 		}
 		
 		LoadLevelAction loadLevelAction = thumbnail.GetComponent<LoadLevelAction>();
 		if (loadLevelAction != null)
 		{
-			GameObject.Destroy(loadLevelAction);
+			GameObject.DestroyImmediate(loadLevelAction);
 		}
 		
 		GameObject thumbnailLocked = settings.defaultLockedLevel;
@@ -122,7 +122,7 @@ public class LevelSelection : MonoBehaviour
 		{
 			m_loading = true;
 			
-			Camera.main.cullingMask = Camera.main.cullingMask & gameObject.layer;
+			Camera.main.cullingMask = Camera.main.cullingMask & (1 << gameObject.layer);
 			TapGesture gesture = sender as TapGesture;
 			LoadLevelAction levelToLoad = gesture.gameObject.GetComponent<LoadLevelAction>();
 			levelToLoad.LoadLevel();

@@ -4,6 +4,7 @@ using UnityEngine;
 public class TextOutline : MonoBehaviour {
 
     private TextMesh	textMesh;
+    private Material[]	outlineMaterials = new Material[8];
     public float		pixelSize = 1f;
     public Color		outlineColor = Color.black;
 	
@@ -22,11 +23,20 @@ public class TextOutline : MonoBehaviour {
             MeshRenderer r1 = go.GetComponent<MeshRenderer>();
             // Each copy gets its own material instance, so later changes to it do not affect the
             // source text.
-            r1.material = new Material(r0.material);
+            r1.material = outlineMaterials[i] = new Material(r0.material);
             r1.castShadows = false;
             r1.receiveShadows = false;
         }
 	}
+
+    void OnDestroy()
+    {
+        // Releases the material instances made in Start.
+        foreach (Material material in outlineMaterials)
+        {
+            Destroy(material);
+        }
+    }
 
     void LateUpdate()
     {

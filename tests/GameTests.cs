@@ -97,6 +97,9 @@ public class GameTests
         Scenes.Register();
         Host.Load("LevelSelect");
         LevelSelectSettings.Instance.levelSettings.AddRange(new[] { "A", "B", "C" }.Select(name => new LevelSettings { sceneName = name }));
+        // A template that carries its own tap and loader must not pass them on to the thumbnails.
+        LevelSelectSettings.Instance.defaultLevel.AddComponent<TapGesture>();
+        LevelSelectSettings.Instance.defaultLevel.AddComponent<LoadLevelAction>();
         Host.Frame();
         Transform[] thumbnails = Thumbnails();
         Assert.Equal(new[] { "Level(Clone)" }.Concat(Enumerable.Repeat("Locked(Clone)", 5)), thumbnails.Select(t => t.name));
@@ -113,6 +116,8 @@ public class GameTests
         }
 
         thumbnails[0].GetComponent<TapGesture>().State = Gesture.GestureState.Recognized;
+        // The camera keeps drawing only the selection's layer, the default layer 0.
+        Assert.Equal(1, Camera.main.cullingMask);
         Host.Frame();
         Assert.Equal("Track1", Application.loadedLevelName);
     }
@@ -199,8 +204,10 @@ public class GameTests
         Assert.Equal(camera, Camera.main.transform.position);
         Assert.Equal(0f, Time.timeScale);
 
-        gui.SendMessage("OnHomeClicked");
+        // Escape leaves the finished race for the level selection, no longer paused.
+        Host.Press(KeyCode.Escape);
         Host.Run(0.1f);
+        Assert.Equal((1f, false), (Time.timeScale, AudioListener.pause));
         Assert.Equal(new[] { "Level(Clone)", "Level(Clone)", "Locked(Clone)" }, Thumbnails().Select(t => t.name));
 
         gui = StartTrack("Track3");
