@@ -93,7 +93,7 @@ public class CarRaceController : MonoBehaviour
         // With no waypoint, m_nextWaypoint stays unset.
         if(m_waypoints.Length > 0)
         {
-            m_nextWaypoint = m_waypoints[0] as Waypoint;
+            m_nextWaypoint = m_waypoints[0];
         }
         else
         {
@@ -378,7 +378,7 @@ public class CarRaceController : MonoBehaviour
         else if(m_predictBrakingFromDot && m_brakeValue == 0)
         {
             //Use the dot product to predict when to brake around corners
-            Vector3 vehiclePos = new Vector3(m_wheelTransform.position.x, m_wheelTransform.position.y, m_wheelTransform.position.z);
+            Vector3 vehiclePos = m_wheelTransform.position;
             Vector3 vectorToWaypoint = nextWaypointPosition - vehiclePos;
             Vector3 nextNextWaypointPos = m_nextWaypoint.NextWaypoint.Position;
             Vector3 vectorWaypointToWaypoint = nextNextWaypointPos - nextWaypointPosition;

@@ -282,11 +282,10 @@ public class InGameGUI : MonoBehaviour
 		
 		int lap = controller.Lap + 1;
 		string LapInfo = "Laps " + lap + "/" + m_totalLaps;
-		string info = "Pos " + (position) + postfix + "/" + m_raceControllers.Length;
+		string info = "Pos " + position + postfix + "/" + m_raceControllers.Length;
 		m_guiLabel.text = LapInfo + "   " + info;
 		
-		float timeLeft = 0;
-        timeLeft = controller.m_TimeLimit;
+		float timeLeft = controller.m_TimeLimit;
 		if (timeLeft < 0)
 			timeLeft = 0;
 		// E.g. 125.7 seconds left shows as "02:05".
