@@ -36,7 +36,7 @@ public static class Program
         CarRaceController[] standings = (CarRaceController[])typeof(InGameGUI).GetField("m_raceControllers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gui);
         for (int i = 0; i < standings.Length; i++)
         {
-            Say($"{i + 1}. {standings[i].name}: {standings[i].Waypoint} waypoints, health {standings[i].m_Health}");
+            Say($"{i + 1}. {standings[i].name}: {standings[i].WaypointsPassed} waypoints, health {standings[i].m_Health}");
         }
         Play(10f, () => gui.m_pauseMenuContainer.activeSelf);
         Transform menu = gui.m_pauseMenuContainer.transform;

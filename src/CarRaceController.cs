@@ -53,7 +53,7 @@ public class CarRaceController : MonoBehaviour
         }
     }
 
-    public int Waypoint
+    public int WaypointsPassed
     {
         get
         {

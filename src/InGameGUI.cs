@@ -302,10 +302,10 @@ public class InGameGUI : MonoBehaviour
 	/// </summary>
 	private int Compare(CarRaceController controller, CarRaceController otherController)
 	{
-		if (controller.Waypoint > otherController.Waypoint)
+		if (controller.WaypointsPassed > otherController.WaypointsPassed)
 			return -1;
 		
-		if (controller.Waypoint < otherController.Waypoint)
+		if (controller.WaypointsPassed < otherController.WaypointsPassed)
 			return 1;
 		
 		if (controller.DistanceToWaypoint > otherController.DistanceToWaypoint)

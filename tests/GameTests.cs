@@ -142,7 +142,7 @@ public class GameTests
         InGameGUI gui = StartTrack("Track1");
         StartRace(gui);
         Host.Run(30f);
-        Assert.All(Opponents, car => Assert.True(car.Waypoint > Scenes.Waypoints && car.Lap >= 1));
+        Assert.All(Opponents, car => Assert.True(car.WaypointsPassed > Scenes.Waypoints && car.Lap >= 1));
     }
 
     [Fact]
@@ -424,10 +424,10 @@ public class GameTests
         StartRace(StartTrack("Track1"));
         Player.transform.position = Waypoint(3).Position;
         Host.Frame();
-        Assert.Equal(0, Player.Waypoint);
+        Assert.Equal(0, Player.WaypointsPassed);
         Player.transform.position = Waypoint(0).Position;
         Host.Frame();
-        Assert.Equal(1, Player.Waypoint);
+        Assert.Equal(1, Player.WaypointsPassed);
     }
 
     [Fact]
